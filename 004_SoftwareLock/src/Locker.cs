@@ -117,23 +117,36 @@ namespace SoftwareLock
         }
 
 
+        private const string LocksKey = @"Software\ZaldavexSoftware\Locks\";
+
         public static string GetUnlockKey(string appID, string lockID)
         {
-            return "";
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(LocksKey + appID))
+            {
+                return key == null ? "" : key.GetValue(lockID) as string;
+            }
         }
 
 
         public static void SetCurrentLock(string appID, string lockID)
         {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LocksKey + appID))
+            {
+                key.SetValue("CurrentLock", lockID);
+            }
         }
 
         public static string GetCurrentLock(string appID)
         {
-            return "";
+            return GetUnlockKey(appID, "CurrentLock");
         }
 
         private void SetUnlockKey(string appID, string lockID, string unLockKey)
         {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LocksKey + appID))
+            {
+                key.SetValue(lockID, unLockKey);
+            }
         }
 
         public bool UnLock(string unLockKey)
