@@ -62,7 +62,7 @@ namespace DeliveryExportData
                 // exception here leaves it on screen.
                 OrderPrintingService.SendMessage(DOrder);
 
-                var docOrderManager = (DELIVERYUILib.DOrderUIManager)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("3698C18F-C7BC-4DCF-851E-E89C7412A493")));
+                var docOrderManager = new DELIVERYUILib.DOrderUIManager();
                 docOrderManager.EraseOrder(theLastOrder);
             }
             catch (Exception ex)
@@ -124,7 +124,7 @@ namespace DeliveryExportData
         private string GetDeliveryOrderXML(DeliveryLib.DeliveryOrder theLastOrder, string PDAName)
         {
             var proxyPriceLisfFactory =
-        (RESTAURANTLib.RPriceListFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("62D95202-2583-4B14-8137-17CA3F5D6A57")));
+        new RESTAURANTLib.RPriceListFactory();
             var allPriceLists = (object)proxyPriceLisfFactory as PRESISTENTCOMLib.IPersistentSet;
             // Takes the first match by 1-based index; an empty result makes Item(1) or the Name
             // access below fail.

@@ -67,7 +67,7 @@ namespace OrderPrintingServer
                 {
                     // The sales department is opened once and cached, so every later message adds
                     // its orders to the first item of that set.
-                    IPersistentSet pSet = (SalesDepartmentFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("88914920-C99B-11D3-97D9-0000E847A92C"))) as IPersistentSet;
+                    IPersistentSet pSet = new SalesDepartmentFactory() as IPersistentSet;
                     salesDepartment = pSet.GetPsetItemCol().Item(1) as SalesDepartment;
                 }
 
@@ -104,7 +104,7 @@ namespace OrderPrintingServer
                     IRMaterialOrder theOrdersCollection = null;
                     if (orderCode != 0)
                     {
-                        IPersistentSet pSet = (RMaterialOrderFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("7CD7DD43-CA26-45A6-A93D-1C37D8C203BD"))) as IPersistentSet;
+                        IPersistentSet pSet = new RMaterialOrderFactory() as IPersistentSet;
                         // An existing order is only matched inside the current business day, from
                         // DayStartsAt to one day later, so the same code from an earlier day
                         // starts a new order.
@@ -255,7 +255,7 @@ namespace OrderPrintingServer
 
                             strFormat += string.Format("{0}", theOrdersCollection.tableNumber);
 
-                            IPersistentSet pSet = (RTableFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D79D851E-E613-4A16-8D29-55B342F70909"))) as IPersistentSet;
+                            IPersistentSet pSet = new RTableFactory() as IPersistentSet;
                             theResTable = pSet.StrSeek(strFormat).Item(1) as RTable;
                             ISharePersistObj shareObject = theResTable as ISharePersistObj;
                             if (shareObject != null)
@@ -283,7 +283,7 @@ namespace OrderPrintingServer
                             // creates a new client.
                             if (!string.IsNullOrWhiteSpace(theClientOID) && long.TryParse(theClientOID.Trim(), out clientOID))
                             {
-                                IPersistentSet theDClients = (DClientFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("C83742EF-7505-409A-9D3F-E32ED67724AF"))) as IPersistentSet;
+                                IPersistentSet theDClients = new DClientFactory() as IPersistentSet;
                                 string strSeek = "WHERE IntOID = " + clientOID.ToString(CultureInfo.InvariantCulture);
                                 List<DClient> clients = theDClients.StrSeek(strSeek).ToList<DClient>();
                                 if (clients.Count > 0)
@@ -326,7 +326,7 @@ namespace OrderPrintingServer
                             }
                             if (deliveryAddress == null)
                             {
-                                deliveryAddress = (ORDERSERVERLib.Address)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("C007C657-528B-491E-A106-39FBF771D205")));
+                                deliveryAddress = new ORDERSERVERLib.Address();
                                 client.AddAddress(deliveryAddress);
                             }
                             deliveryAddress.HeadQuarter = 1;
@@ -360,7 +360,7 @@ namespace OrderPrintingServer
                                     str1 += theOrdersCollection.thePDAName.Replace("'", "''");
                                     str1 += "'";
                                     filter += str1;
-                                    IPersistentSet pSet = (RWaiterFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D4A4DF17-F741-4CF2-BBE9-C280277B47D2"))) as IPersistentSet;
+                                    IPersistentSet pSet = new RWaiterFactory() as IPersistentSet;
                                     waiterForCollection = pSet.StrSeek(filter).Item(1) as RWaiter;
                                 }
                                 // nobody otherwise
@@ -388,7 +388,7 @@ namespace OrderPrintingServer
                                         }
                                         else
                                         {
-                                            IPersistentSet pSetX = (RWaiterFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D4A4DF17-F741-4CF2-BBE9-C280277B47D2"))) as IPersistentSet;
+                                            IPersistentSet pSetX = new RWaiterFactory() as IPersistentSet;
                                             IPsetItemCol pcol = pSetX.GetPsetItemCol();
                                             long count = pcol.Count();
                                             for (int i = 0; i < count; i++)
@@ -472,7 +472,7 @@ namespace OrderPrintingServer
         {
             RPriceList priceList = null;
             XmlElement PriceListElement = (XmlElement)OrderElement.SelectSingleNode("PriceList");
-            IPersistentSet dataBase = (RPriceListFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("62D95202-2583-4B14-8137-17CA3F5D6A57"))) as IPersistentSet;
+            IPersistentSet dataBase = new RPriceListFactory() as IPersistentSet;
             IPsetItemCol pcoll = dataBase.GetPsetItemCol();
             for (int i = 0; i != pcoll.Count(); i++)
             {
@@ -495,7 +495,7 @@ namespace OrderPrintingServer
         {
             try
             {
-                ObjectSet theOrders = (ObjectSet)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("526EBF69-BF7C-4901-9050-C3508A227618")));
+                ObjectSet theOrders = new ObjectSet();
                 theOrders.Add(order);
                 order.GetTotalCost(1);
 
@@ -531,7 +531,7 @@ namespace OrderPrintingServer
                 string productCode = orderItemElement.GetAttribute("UID");
                 string strFormat = string.Format("WHERE Code='{0}'", productCode.Replace("'", "''"));
                 Type productFactory = Type.GetTypeFromCLSID(new Guid("C39A8628-B920-4B0F-8A03-149EF20A07D6"));
-                IPersistentSet productAccessor = Activator.CreateInstance(productFactory) as IPersistentSet;
+                IPersistentSet productAccessor = new RMaterialProductFactory() as IPersistentSet;
                 // A product code with no match leaves orderItem null and the next line throws.
                 IRMaterialProduct orderItem = productAccessor.StrSeek(strFormat).Item(1) as RMaterialProduct;
                 if (orderItem.WeightUpProduct)
@@ -594,7 +594,7 @@ namespace OrderPrintingServer
         {
             foreach (XmlElement ingredientElement in orderItemElement.SelectNodes("Product"))
             {
-                RIngredAccompProd theIngredAccompProd = (RIngredAccompProd)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("AF9E7B5A-DE73-4D26-B0C9-3DEB12E904BE")));
+                RIngredAccompProd theIngredAccompProd = new RIngredAccompProd();
                 theIngredAccompProd.price = (double)0;
                 theIngredAccompProd.Quant = (double)0;
                 theIngredAccompProd.Name = (ingredientElement.SelectSingleNode("name") as XmlElement).GetAttribute("name");
@@ -682,7 +682,7 @@ namespace OrderPrintingServer
         {
             string filter = string.Format("WHERE (DateIn>=#{0}#) AND (DateIn<=#{1}#) AND (theOrderState = {2})", 
                 theAssistance.DayStartsAt.ToString(CultureInfo.GetCultureInfo(1033)),  (theAssistance.DayStartsAt + TimeSpan.FromDays(1)).ToString(CultureInfo.GetCultureInfo(1033)), ((int)OrderState.preparing).ToString());
-            IPersistentSet orders = (RMaterialOrderFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("7CD7DD43-CA26-45A6-A93D-1C37D8C203BD"))) as IPersistentSet;
+            IPersistentSet orders = new RMaterialOrderFactory() as IPersistentSet;
             XDocument returnFileMessage = XDocument.Parse("<Main/>");
             // This first seek's result is unused; the loop runs the same seek again.
             orders.StrSeek(filter);

@@ -2,6 +2,7 @@ namespace OrderPrintingServer
 {
   using System;
   using System.Collections;
+  using System.Drawing;
   using System.IO;
   using System.Runtime.CompilerServices;
   using System.Windows.Forms;
@@ -53,6 +54,7 @@ namespace OrderPrintingServer
       this.components = new System.ComponentModel.Container();
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.Text = "Form1";
+      this.ShowInTaskbar = false;
     }
 
     private void
@@ -103,7 +105,6 @@ namespace OrderPrintingServer
       
       var _serviceMetadataBehavior = new System.ServiceModel.Description.ServiceMetadataBehavior();
       _serviceMetadataBehavior.HttpGetEnabled = true;
-      _serviceMetadataBehavior.MetadataExporter.PolicyVersion= System.ServiceModel.Description. PolicyVersion.Policy15;
       this.HostProxy.Description.Behaviors.Add(_serviceMetadataBehavior);
       try
       {
@@ -206,7 +207,7 @@ namespace OrderPrintingServer
       {
         PRESISTENTCOMLib.ObjectSet _objectSet = new ObjectSet();
         _objectSet.Add(_activeOrder);
-        var RestAlpDlg = System.Activator.CreateInstance(Type.GetTypeFromProgID("RestaurantUI.RestAlpDlg.1")) as IRestAlpDlg;
+        var RestAlpDlg = new RESTAURANTUILib.RestAlpDlg() as IRestAlpDlg;
         RestAlpDlg.PrintReceiptToTable(_objectSet, _activeOrder.tableNumber);
         _activeOrder.Invoiced = 1;
         
@@ -462,7 +463,7 @@ namespace OrderPrintingServer
               }
               _orderItem.Update();
               _orderItem.PutSaleProduct(_product);
-              _order.AddOrderItem(_orderItem as OrderItem);
+              _order.AddOrderItem(_orderItem as ORDERSERVERLib.OrderItem);
             }
           }
           if (_order != null)
@@ -485,7 +486,7 @@ namespace OrderPrintingServer
               }
             }
             var _oldDepartment = _psSalesDepartmenSet.GetPsetItemCol().ToList<SalesDepartment>()[0];
-            _oldDepartment.AddOrder(_order as Order);
+            _oldDepartment.AddOrder(_order as ORDERSERVERLib.Order);
             return "OrderRegister";
           }
         }

@@ -3,6 +3,7 @@ using System.Collections;
 
 using System.Xml;
 
+using ORDERSERVERLib;
 using PRESISTENTCOMLib;
 using RESTAURANTLib;
 
@@ -94,9 +95,9 @@ namespace OrderPrintingServer
                 lastOccupant = OccDates[order.OccupandDate] as ROccupant;
                 if (lastOccupant != null)
                 {
-                    IPersistentSet pSet = (RSingleAssistanceFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("A998754F-AED6-4B0F-98A8-9828F7401328"))) as IPersistentSet;
+                    IPersistentSet pSet = new RSingleAssistanceFactory() as IPersistentSet;
                     IRSingleAssistance assistance = pSet.StrSeek("WHERE SingletonObject=1").Item(1) as RSingleAssistance;
-                    RMaterialOrder ordr = (RMaterialOrder)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("F4349D04-BDBF-43EC-8650-0CA665217133")));
+                    RMaterialOrder ordr = new RMaterialOrder();
                     lastOccupant.AddOrder(ordr);
                     ordr.DateIn = order.OccupandDate;
                     ordr.ordDate = order.OccupandDate;
