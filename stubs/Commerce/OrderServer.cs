@@ -182,9 +182,17 @@ namespace ORDERSERVERLib
             addresses.Add(address);
         }
 
+        /// <summary>
+        /// Adds the order to the client's orders; the client becomes the order's associate.
+        /// </summary>
         public void AddOrder(Order order)
         {
             orders.Add(order);
+            var materialOrder = order as MaterialOrder;
+            if (materialOrder != null)
+            {
+                materialOrder.PutAssociate(this);
+            }
         }
 
         protected internal override void Attach(PersistObj child)

@@ -1,10 +1,7 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.ServiceModel;
-using System.Text;
-using System.Threading;
+using System.Xml.Linq;
 using Microsoft.ServiceBus;
 using OrderPrintingServer;
 using PRESISTENTCOMLib;
@@ -20,54 +17,15 @@ namespace Backend.Tests
         [Fact]
         public void StartedServerAnswersTableStateOnTheServiceAndTheRelayEndpoint()
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            var output = new StringBuilder();
-            var start = new ProcessStartInfo("mono", "OrderPrintingServer.exe")
+            using (var server = new RunningServer())
             {
-                WorkingDirectory = folder,
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
-            using (Process server = Process.Start(start))
-            {
-                server.OutputDataReceived += (sender, e) => { lock (output) { output.AppendLine(e.Data); } };
-                server.ErrorDataReceived += (sender, e) => { lock (output) { output.AppendLine(e.Data); } };
-                server.BeginOutputReadLine();
-                server.BeginErrorReadLine();
-                try
-                {
-                    var service = new ChannelFactory<IOrderPrintingService>(new BasicHttpBinding(), "http://localhost:8001/OrderPrintingService").CreateChannel();
-                    string answer = null;
-                    for (int attempt = 0; answer == null && attempt < 60 && !server.HasExited; attempt++)
-                    {
-                        try
-                        {
-                            answer = service.SendMessage(TableState);
-                        }
-                        catch (CommunicationException)
-                        {
-                            Thread.Sleep(500);
-                        }
-                    }
-                    Assert.True(answer != null, output.ToString());
-                    var relay = new ChannelFactory<global::DeviceMessageServer.IDeviceMessageServer>(new NetTcpRelayBinding(),
-                        ServiceBusEnvironment.CreateServiceUri("sb", "YOUR_SERVICE_NAMESPACE", "YOUR_SERVICE_NAME").ToString()).CreateChannel();
+                string answer = server.Service.SendMessage(TableState);
+                var relay = new ChannelFactory<global::DeviceMessageServer.IDeviceMessageServer>(new NetTcpRelayBinding(),
+                    ServiceBusEnvironment.CreateServiceUri("sb", "YOUR_SERVICE_NAMESPACE", "YOUR_SERVICE_NAME").ToString()).CreateChannel();
 
-                    Assert.Equal(new[] { "1", "2", "3", "4" }, System.Xml.Linq.XElement.Parse(answer).Descendants("Table").Select(table => (string)table.Attribute("Name")));
-                    Assert.Equal(answer, relay.SendMessage(TableState));
-                    lock (output)
-                    {
-                        Assert.Contains("job DayCloser: runs", output.ToString());
-                    }
-                }
-                finally
-                {
-                    if (!server.HasExited)
-                    {
-                        server.Kill();
-                    }
-                }
+                Assert.Equal(new[] { "1", "2", "3", "4" }, XElement.Parse(answer).Descendants("Table").Select(table => (string)table.Attribute("Name")));
+                Assert.Equal(answer, relay.SendMessage(TableState));
+                Assert.Contains("job DayCloser: runs", server.Output);
             }
         }
 

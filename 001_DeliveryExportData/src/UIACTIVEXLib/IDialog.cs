@@ -8,7 +8,6 @@ namespace UIACTIVEXLib
     /// View and Caption do nothing there.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [Guid("8939FD72-07D4-4037-AD9E-76996ACBA163")]
     public interface IDialog
     {
