@@ -1,6 +1,12 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using OrderPrintingServer;
+using PRESISTENTCOMLib;
+using RESTAURANTLib;
+
+using Xunit;
 
 namespace Backend.Tests
 {
@@ -37,6 +43,68 @@ namespace Backend.Tests
         internal static XElement SendXml(string xml)
         {
             return XElement.Parse(Send(xml));
+        }
+
+        /// <summary>
+        /// A device's order: the products are Product elements as the devices write them.
+        /// </summary>
+        internal static string DeviceOrder(int table, string products, string orderCode = "", string priceList = "Main", bool printReceipt = false, string delivery = "False", string client = "")
+        {
+            return "<Orders IsDeliveryOrder=\"" + delivery + "\"><PDAProperties><PDAName PDAName=\"PDA1\"/><OrderCode OrderCode=\"" + orderCode + "\"/></PDAProperties>"
+                + "<Order><TableNumber TableNumber=\"" + table + "\"/><PrintOrder PrintOrder=\"1\"/><ChargeOrder ChargeOrder=\"1\"/><PriceList PriceList=\"" + priceList + "\"/>"
+                + "<PrintReceipt PrintReceipt=\"" + (printReceipt ? 1 : 0) + "\"/>" + products + "</Order>" + client + "</Orders>";
+        }
+
+        internal static string Product(string code, int quantity, string ingredients = "", string itemID = "")
+        {
+            return "<Product UID=\"" + code + "\"><Quantity Quantity=\"" + quantity + "\"/>" + (itemID.Length > 0 ? "<itemID itemID=\"" + itemID + "\"/>" : "") + ingredients + "</Product>";
+        }
+
+        internal static string Ingredient(string name, int quantityCode)
+        {
+            return "<Product><name name=\"" + name + "\"/><QuantityCode QuantityCode=\"" + quantityCode + "\"/><InReceipt InReceipt=\"1\"/></Product>";
+        }
+
+        /// <summary>
+        /// A table of the test's own, free.
+        /// </summary>
+        internal static RTable NewTable(int number)
+        {
+            Assert.NotNull(Form);
+            var table = new RTable { resNumber = number };
+            table.Name = number.ToString();
+            table.Update();
+            table.ChangeState(State.Available);
+            return table;
+        }
+
+        internal static RMaterialOrder[] OrdersOfTable(int number)
+        {
+            return new RMaterialOrderFactory().StrSeek("WHERE tableNumber = " + number).ToList<RMaterialOrder>().ToArray();
+        }
+
+        internal static RMaterialOrderItem[] Items(RMaterialOrder order)
+        {
+            return order.GetOrderItems().ToList<RMaterialOrderItem>().ToArray();
+        }
+
+        /// <summary>
+        /// What the stand-in printers wrote while the action ran.
+        /// </summary>
+        internal static string Printed(Action action)
+        {
+            var printed = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(printed);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return printed.ToString();
         }
 
         internal static string Message(int code, string body)

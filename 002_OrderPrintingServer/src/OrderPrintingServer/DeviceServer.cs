@@ -697,9 +697,21 @@ namespace OrderPrintingServer
             return returnFileMessage.ToString();
         }
 
+        /// <summary>
+        /// The order in preparation as the devices' order XML names it: its code and table, and
+        /// each item's name, quantity and item id.
+        /// </summary>
         static private XElement GetOrderOnPrepare(RMaterialOrder order)
         {
-            return null;
+            XElement orderElement = new XElement("Order", new XAttribute("OrderCode", order.CodeNumber),
+                new XElement("TableNumber", new XAttribute("TableNumber", order.tableNumber)));
+            foreach (RMaterialOrderItem item in order.GetOrderItems().ToList<RMaterialOrderItem>())
+            {
+                orderElement.Add(new XElement("Product", new XElement("name", item.Name),
+                    new XElement("Quantity", new XAttribute("Quantity", item.Amount)),
+                    new XElement("itemID", new XAttribute("itemID", item.IntOID))));
+            }
+            return orderElement;
         }
     }
 }
