@@ -84,7 +84,7 @@ namespace Backend.Tests
             string transfer = "<TransferTable TransferTable=\"{0}\"/>";
 
             Assert.Contains("είναι ελεύθερο", Send(TableMessage(30, 27, string.Format(transfer, 25))));
-            Assert.Contains("κατειλημμένο", Send(TableMessage(30, 25, string.Format(transfer, 26))));
+            Assert.Contains("στο τραπέζι 26 γιατί είναι κατειλημμένο", Send(TableMessage(30, 25, string.Format(transfer, 26))));
             Assert.Contains("Επιτυχής μεταφορά", Send(TableMessage(30, 25, string.Format(transfer, 27))));
             Assert.Equal(27, order.tableNumber);
             Assert.Same(order, free.GetOrders().GetAt(1));

@@ -732,7 +732,7 @@ namespace OrderPrintingServer
             {
               if (_tableState.theCurrentState == State.NotAvailable)
               {
-                string _from = string.Format("{0}", _realTableMesage.theTable.resNumber);
+                string _from = string.Format("{0}", _realTableMesage.TheTransferTable.resNumber);
                 var _errorDescription = string.Format("Δεν μπορεί να γίνει μεταφόρα στο τραπέζι {0} γιατί είναι κατειλημμένο", _from);
                 _returnMessage.Name = _errorDescription;
                 _returnMessage.RPDAName = _realTableMesage.RPDAName;

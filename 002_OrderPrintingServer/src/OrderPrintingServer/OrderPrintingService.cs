@@ -512,7 +512,7 @@ namespace OrderPrintingServer
                             {
                                 if (theResourceState.theCurrentState == State.NotAvailable)
                                 {
-                                    string sTableNumber = string.Format("{0}", theTableMsg.theTable.resNumber);
+                                    string sTableNumber = string.Format("{0}", theTableMsg.TheTransferTable.resNumber);
                                     string sDescrip = string.Format("Δεν μπορεί να γίνει μεταφόρα στο τραπέζι {0} γιατί είναι κατειλημμένο", sTableNumber);
                                     theMsg.Name = sDescrip;
                                     theMsg.RPDAName = theTableMsg.RPDAName;
