@@ -228,7 +228,7 @@ namespace PRESISTENTCOMLib
 
         internal Query(string where)
         {
-            tokens = Regex.Matches(where ?? "", @"'(?:[^']|'')*'|#[^#]*#|>=|<=|<>|[=<>()]|[^\s=<>()']+")
+            tokens = Regex.Matches(where ?? "", @"'(?:[^']|'')*'|#[^#]*#|>=|<=|[=()]|[^\s=<>()']+")
                 .Cast<Match>().Select(match => match.Value).ToList();
             if (tokens.Count > 0 && tokens[0].Equals("WHERE", StringComparison.OrdinalIgnoreCase))
             {
@@ -310,11 +310,10 @@ namespace PRESISTENTCOMLib
                 string pattern = "^" + Regex.Escape(text).Replace("%", ".*").Replace("_", ".") + "$";
                 return Regex.IsMatch(System.Convert.ToString(value, EnUs), pattern, RegexOptions.IgnoreCase);
             }
-            double number, fieldNumber;
-            if (double.TryParse(text, NumberStyles.Float, EnUs, out number) && !(value is string)
-                && double.TryParse(System.Convert.ToString(value is Enum ? (object)System.Convert.ToInt32(value) : value is bool ? (object)System.Convert.ToInt32(value) : value, EnUs), NumberStyles.Float, EnUs, out fieldNumber))
+            double number;
+            if (!(value is string) && double.TryParse(text, NumberStyles.Float, EnUs, out number))
             {
-                return Compare(op, fieldNumber.CompareTo(number));
+                return Compare(op, System.Convert.ToDouble(value is Enum ? System.Convert.ToInt32(value) : value, EnUs).CompareTo(number));
             }
             return Compare(op, string.Compare(System.Convert.ToString(value, EnUs), text, StringComparison.OrdinalIgnoreCase));
         }
@@ -324,11 +323,8 @@ namespace PRESISTENTCOMLib
             switch (op)
             {
                 case "=": return order == 0;
-                case "<>": return order != 0;
                 case ">=": return order >= 0;
                 case "<=": return order <= 0;
-                case ">": return order > 0;
-                case "<": return order < 0;
             }
             return false;
         }
