@@ -22,6 +22,7 @@ namespace Backend.Tests
                     key.SetValue("DeliveryServer", "localhost");
                 }
                 var order = new DeliveryOrderFactory().StrSeek("WHERE CodeNumber = 7").Item(1) as DeliveryOrder;
+                Assert.NotNull(order);
                 var screen = new StringWriter();
                 TextWriter console = Console.Out;
                 Console.SetOut(screen);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using OrderPrintingServer;
 using PRESISTENTCOMLib;
@@ -27,6 +28,11 @@ namespace Backend.Tests
                 {
                     if (Program.Form == null)
                     {
+                        // xunit gives the test AppDomain a base directory without the trailing
+                        // separator that a program's has, and the print server's start appends
+                        // registry.XML to it.
+                        var setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
+                        setup.ApplicationBase = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "/");
                         Program.Form = new Form2();
                         OrderPrintingService.RCommunicator = OrderPrintingService.RCommunicator;
                     }
