@@ -66,7 +66,7 @@ namespace RESTAURANTLib
                 new XAttribute("OrderOID", order.IntOID),
                 new XAttribute("TableNumber", order.tableNumber),
                 new XElement("OrderCode", order.CodeNumber));
-            foreach (RMaterialOrderItem item in order.GetOrderItems().ToList<RMaterialOrderItem>())
+            foreach (RMaterialOrderItem item in order.ItemsOf<RMaterialOrderItem>())
             {
                 double unpaid = item.Amount - item.AmountPayed;
                 for (double units = unpaid; units > 0; units -= billPerItem == 1 ? 1 : units)
@@ -81,14 +81,6 @@ namespace RESTAURANTLib
                 }
             }
             return element;
-        }
-    }
-
-    internal static class CollectionExtender
-    {
-        internal static System.Collections.Generic.List<T> ToList<T>(this IPsetItemCol collection)
-        {
-            return Enumerable.Range(1, collection.Count()).Select(index => (T)collection.Item(index)).ToList();
         }
     }
 }

@@ -39,7 +39,7 @@ namespace DeliveryLib
         public MaterialOrderCollection GetOrdersWStateFrom(DateTime fromDate, DateTime toDate)
         {
             var orders = new MaterialOrderCollection();
-            foreach (DeliveryOrder order in new DeliveryOrderFactory().GetPsetItemCol().ToList<DeliveryOrder>()
+            foreach (DeliveryOrder order in Store.All<DeliveryOrder>().Cast<DeliveryOrder>()
                 .Where(order => order.DateIn is DateTime && (DateTime)order.DateIn >= fromDate && (DateTime)order.DateIn <= toDate))
             {
                 orders.Add(order);

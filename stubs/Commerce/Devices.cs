@@ -15,14 +15,14 @@ namespace RESTAURANTLib
     {
         public void PrintOrderInTotal(RMaterialOrder order, int preview, string printer, string kind)
         {
-            Print(printer, kind + " order " + order.CodeNumber + Table(order), order.GetOrderItems().ToList<RMaterialOrderItem>().ToArray());
+            Print(printer, kind + " order " + order.CodeNumber + Table(order), order.ItemsOf<RMaterialOrderItem>().ToArray());
         }
 
         public void PrintToProductionPlaces(ObjectSet orders, string kind)
         {
             foreach (RMaterialOrder order in orders.All<RMaterialOrder>())
             {
-                foreach (var place in order.GetOrderItems().ToList<RMaterialOrderItem>().GroupBy(item => item.GetProductionPlace()))
+                foreach (var place in order.ItemsOf<RMaterialOrderItem>().GroupBy(item => item.GetProductionPlace()))
                 {
                     Print(place.Key == null ? "" : place.Key.Printer, kind + " order " + order.CodeNumber + Table(order) + " for " + (place.Key == null ? "" : place.Key.Name), place.ToArray());
                 }
@@ -60,7 +60,7 @@ namespace RESTAURANTUILib
         {
             foreach (RMaterialOrder order in orders.All<RMaterialOrder>())
             {
-                PrintManager.Print("receipt", "receipt of order " + order.CodeNumber + " of table " + tableNumber, order.GetOrderItems().ToList<RMaterialOrderItem>().ToArray());
+                PrintManager.Print("receipt", "receipt of order " + order.CodeNumber + " of table " + tableNumber, order.ItemsOf<RMaterialOrderItem>().ToArray());
             }
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the order classes of the business-object server (ORDERSERVERLib): orders and their
 // items with totals and VAT, products, prices, clients and the sales department.
+using System.Collections.Generic;
 using System.Linq;
 using ACCOUNTABILITYCLASSESLib;
 using PRESISTENTCOMLib;
@@ -35,6 +36,11 @@ namespace ORDERSERVERLib
         public IPsetItemCol GetOrderItems()
         {
             return new ObjectSet(items.All<object>());
+        }
+
+        internal IEnumerable<T> ItemsOf<T>()
+        {
+            return items.All<T>();
         }
 
         public double GetTotalCost(int ReCalculate)
