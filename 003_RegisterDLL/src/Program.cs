@@ -37,21 +37,20 @@ namespace RegisterDLL
             if (Key != null)
             {
                 remoteServer = Key.GetValue("commerce") as string;
-                remoteDBY = (Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\ZaldavexSoftware\\Commerce\\machinedatabase").GetValue("commerce") as string);
+                remoteDBY = (Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\ZaldavexSoftware\\Commerce\\machinedatabase")?.GetValue("commerce") as string);
 
                 remoteDB = remoteServer;
                 // With no backslash LastIndexOf returns -1, so the whole value is kept as the
                 // instance name.
                 int i = remoteServer.LastIndexOf("\\");
                 remoteServer = remoteServer.Substring(i + 1);
-                // For "HOST\SQLEXP" this leaves remoteServer "SQLEXP" and remotePath "HOST".
-                // Replace removes every occurrence of the instance name, not just the trailing
-                // one.
-                remotePath = remoteDB.Replace(remoteServer, "");
+                // For "HOST\SQLEXP" this leaves remoteServer "SQLEXP" and remotePath "HOST"; with
+                // no backslash remotePath is "".
+                remotePath = remoteDB.Substring(0, i + 1);
                 remotePath = remotePath.Replace("\\", "");
-                // The full registry value, host and instance together, is what gets checked for
-                // locality.
-                if (IsLocalServer(remoteDB))
+                // The host is what gets checked for locality; a value with no instance name is the
+                // host itself.
+                if (IsLocalServer(i < 0 ? remoteDB : remotePath))
                 {
                     string fciu = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86) + "\\zaldavex\\commerce\\invoice\\invoiceui.dll";
                     string osr = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86) + "\\zaldavex\\commerce\\OrderServer\\orderserver.dll";
@@ -75,15 +74,20 @@ namespace RegisterDLL
                     start.CreateNoWindow = false;
                     start.Verb = "runas"; //старт с администраторскими правами
                     Process ff = new Process();
+                    Process.Start(start).WaitForExit();
 
                     start.Arguments = osr + "," + remoteDB + "," + remoteDBY + ",MSSQL";
+                    Process.Start(start).WaitForExit();
                     start.Arguments = fre + "," + remoteDB + "," + remoteDBY + ",MSSQL";
+                    Process.Start(start).WaitForExit();
                     start.Arguments = fexu + "," + remoteDB + "," + remoteDBY + ",MSSQL";
+                    Process.Start(start).WaitForExit();
                     // The instance name, compared without regard to case, decides which business
                     // module DLLs belong to this install.
                     if (remoteServer.ToLower() == "meridian")
                     {
                         start.Arguments = reuiu + "," + remoteDB + "," + remoteDBY + ",MSSQL";
+                        Process.Start(start).WaitForExit();
                         start.Arguments = deuiu + "," + remoteDB + "," + remoteDBY + ",MSSQL";
                         ff = Process.Start(start);
                         ff.WaitForExit();
@@ -91,17 +95,21 @@ namespace RegisterDLL
                     if (remoteServer.ToLower() == "benzina")
                     {
                         start.Arguments = petrolui + "," + remoteDB + "," + remoteDBY + ",MSSQL";
+                        Process.Start(start).WaitForExit();
                         start.Arguments = petroluiu + "," + remoteDB + "," + remoteDBY + ",MSSQL";
+                        Process.Start(start).WaitForExit();
 
                     }
                     if (remoteServer.ToLower() == "retailer")
                     {
                         start.Arguments = ruiu + "," + remoteDB + "," + remoteDBY + ",MSSQL";
+                        Process.Start(start).WaitForExit();
 
                     }
                     if (remoteServer.ToLower() == "camping")
                     {
                         start.Arguments = fixu + "," + remoteDB + "," + remoteDBY + ",MSSQL";
+                        Process.Start(start).WaitForExit();
 
                     }
 
@@ -230,9 +238,9 @@ namespace RegisterDLL
             {
                 DBInstance = GetRegistryValue(Microsoft.Win32.Registry.CurrentUser, @"Software\ZaldavexSoftware\Commerce\database", "COMMERCE");
                 var withPasswordStr = GetRegistryValue(Microsoft.Win32.Registry.CurrentUser, @"Software\ZaldavexSoftware\Commerce\database", "WithPassword");
-                // DBInstance must contain a backslash. Server is the part before the first one, so
-                // "HOST\SQLEXP" gives "HOST".
-                Server = DBInstance.Substring(0, DBInstance.IndexOf(@"\"));
+                // Server is the part before the first backslash, so "HOST\SQLEXP" gives "HOST"; with
+                // no backslash it is the whole value.
+                Server = DBInstance.IndexOf(@"\") < 0 ? DBInstance : DBInstance.Substring(0, DBInstance.IndexOf(@"\"));
 
                 int valueBit = 0;
                 // Anything other than "1", including "" or "0", leaves WithPassword unchanged. It
@@ -261,7 +269,7 @@ namespace RegisterDLL
 
             // Registration is skipped entirely for a remote server. The registry values above are
             // still read and stored.
-            if (!IsLocalServer(DBInstance))
+            if (!IsLocalServer(Server))
             {
                 return;
             }
