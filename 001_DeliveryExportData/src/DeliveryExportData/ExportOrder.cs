@@ -95,9 +95,11 @@ namespace DeliveryExportData
                 mybinding.ReceiveTimeout = TimeSpan.FromSeconds(120);
 
                 // This custom binding is never passed to the client; the client uses httpBinding
-                // with default timeouts.
+                // with the same timeouts.
                 mybinding.Elements.Add(new BinaryMessageEncodingBindingElement());
                 BasicHttpBinding httpBinding = new BasicHttpBinding();
+                httpBinding.SendTimeout = mybinding.SendTimeout;
+                httpBinding.ReceiveTimeout = mybinding.ReceiveTimeout;
                 // 13107200 bytes is 12.5 MB (12.5 × 1024 × 1024).
                 httpBinding.MaxReceivedMessageSize = 13107200;
 
@@ -219,18 +221,18 @@ namespace DeliveryExportData
                 orderItem.Add(XElement.Parse(string.Format("<itemID  itemID=\"{0}\"></itemID>", item.IntOID)));
                 orderItem.Add(XElement.Parse(string.Format("<Quantity Quantity=\"{0}\"></Quantity>", itemQuantity)));
                 delOrder.Root.Element("Order").Add(orderItem);
-                // Only ingredients whose QuantCode differs from the product's default are exported
-                // as nested Product elements.
+                // Only ingredients whose QuantCode differs from the product's default, or that the
+                // product does not have, are exported as nested Product elements.
                 foreach (RESTAURANTLib.RIngredAccompProd ingredient in item.theIngredAccompColl.GetGenericCollection().ToList<RESTAURANTLib.RIngredAccompProd>())
                 {
                     var itemIngr = itemMat.theIngredAccompProds.GetGenericCollection().ToList<RESTAURANTLib.RIngredAccompProd>();
-                    // Matched by name; if no default ingredient has this name, theIngredient is
-                    // null and the next line throws.
+                    // Matched by name; if no default ingredient has this name, theIngredient is null.
                     var theIngredient = itemIngr.Where(prodIngr => prodIngr.Name == ingredient.Name).FirstOrDefault();
-                    if (theIngredient.QuantCode != ingredient.QuantCode)
+                    if (theIngredient == null || theIngredient.QuantCode != ingredient.QuantCode)
                     {
-                        // The UID holds the ingredient material's IntOID, not a product code.
-                        itemCode = ((object)theIngredient.GetRMaterialProduct() as PRESISTENTCOMLib.ISharePersistObj).IntOID.ToString();
+                        // The UID holds the ingredient material's IntOID, not a product code; none
+                        // when the ingredient has no material.
+                        itemCode = ((object)(theIngredient ?? ingredient).GetRMaterialProduct() as PRESISTENTCOMLib.ISharePersistObj)?.IntOID.ToString();
                         var orderIngr = XElement.Parse(string.Format(@"<Product><name name=""""/><QuantityCode QuantityCode=""{0}""/><InReceipt InReceipt=""0""/><IngredPrice IngredPrice=""0""/></Product>", ingredient.QuantCode));
                         orderIngr.Element("name").SetAttributeValue("name", ingredient.Name);
                         orderIngr.SetAttributeValue("OID", ingredient.IntOID.ToString());
