@@ -23,7 +23,9 @@ namespace Backend.Tests
         public void LastTableOrderAnswersOnlyAnOrderOfTheCurrentBusinessDay()
         {
             RMaterialOrder order = OrderAtNewTable(21, Product("P2", 1));
-            Assert.Equal(order.CodeNumber.ToString(), (string)SendXml(TableMessage(20, 21)).Element("OrderCode"));
+            XElement lastOrder = SendXml(TableMessage(20, 21));
+            Assert.Equal(order.CodeNumber.ToString(), (string)lastOrder.Element("OrderCode"));
+            Assert.Equal("Salad", (string)lastOrder.Element("Product").Element("name"));
 
             order.DateIn = DateTime.Today.AddDays(-2);
             Assert.Null(SendXml(TableMessage(20, 21)).Element("OrderCode"));
@@ -89,6 +91,12 @@ namespace Backend.Tests
             Assert.Equal(27, order.tableNumber);
             Assert.Same(order, free.GetOrders().GetAt(1));
             Assert.Equal("Μεταφορά από 25", free.currentOccupant.comments);
+
+            // A target table that has no state yet is free.
+            var newTable = new RTable { resNumber = 29 };
+            newTable.Update();
+            Assert.Contains("Επιτυχής μεταφορά", Send(TableMessage(30, 27, string.Format(transfer, 29))));
+            Assert.Equal(29, order.tableNumber);
         }
 
         [Fact]
@@ -120,11 +128,12 @@ namespace Backend.Tests
         public void AddOrderRegistersAnOrderOfTheProductsForTheCustomer()
         {
             int before = new RMaterialOrderFactory().GetPsetItemCol().Count();
-            Assert.Equal("OrderRegister", Send(Message(81, "<PDAName PDAName=\"Shop\"/><Products><Product ID=\"36\" Amount=\"3\"/></Products><Customer ClientOID=\"80\"/>")));
+            Assert.Equal("OrderRegister", Send(Message(81, "<PDAName PDAName=\"Shop\"/><Products><Product ID=\"36\" Amount=\"3\"/><Product ID=\"35\"/></Products><Customer ClientOID=\"80\"/>")));
 
             var order = new PersistentSet<MaterialOrder>().StrSeek("WHERE Name = 'Shop'").ToList<MaterialOrder>().Last();
             var item = (MaterialOrderItem)order.GetOrderItems().Item(1);
             Assert.Equal(new object[] { "Cola", 3.0, 2.0, 24.0 }, new object[] { item.Name, item.Amount, item.Price, item.vat });
+            Assert.Equal(1.0, ((MaterialOrderItem)order.GetOrderItems().Item(2)).Amount);
             Assert.Equal("Maria Papadopoulou", ((Client)order.GetAssociate()).Name);
             Assert.Equal(before, new RMaterialOrderFactory().GetPsetItemCol().Count());
         }

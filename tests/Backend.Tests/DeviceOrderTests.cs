@@ -15,16 +15,16 @@ namespace Backend.Tests
         public void TableOrderIsStoredWithItsProductsWaiterAndTableThenPrintedWithItsReceipt()
         {
             RTable table = NewTable(11);
-            string printed = Printed(() => Send(DeviceOrder(11, Product("P1", 1, Ingredient("Cheese", 2)) + Product("P2", 2), printReceipt: true)));
+            string printed = Printed(() => Send(DeviceOrder(11, Product("P1", 1, Ingredient("Cheese", 2)) + Product("P2", 2) + "<Product UID=\"D1\"><Quantity/></Product>", printReceipt: true)));
 
             RMaterialOrder order = OrdersOfTable(11).Single();
-            Assert.Equal(new[] { "Pizza", "Salad" }, Items(order).Select(item => item.Name));
-            Assert.Equal(new[] { 1.0, 2.0 }, Items(order).Select(item => item.Amount));
+            Assert.Equal(new[] { "Pizza", "Salad", "Cola" }, Items(order).Select(item => item.Name));
+            Assert.Equal(new[] { 1.0, 2.0, 1.0 }, Items(order).Select(item => item.Amount));
             Assert.Equal("PDA1", order.itsWaiter.Name);
             Assert.Equal("Main", order.itsPriceList.Name);
             Assert.Same(order, table.GetOrders().GetAt(1));
             Assert.Equal(State.NotAvailable, table.theResourceState.theCurrentState);
-            Assert.Contains("printer Orders:  order " + order.CodeNumber + " of table 11: 1 x Pizza +Cheese(2); 2 x Salad", printed);
+            Assert.Contains("printer Orders:  order " + order.CodeNumber + " of table 11: 1 x Pizza +Cheese(2); 2 x Salad; 1 x Cola", printed);
             Assert.Contains("printer Kitchen:", printed);
             Assert.Contains("printer receipt: receipt of order " + order.CodeNumber, printed);
             Assert.Equal(1, order.Invoiced);

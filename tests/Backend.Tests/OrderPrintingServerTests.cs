@@ -41,6 +41,9 @@ namespace Backend.Tests
             OrderPrintingService.LastDateTime = DateTime.Now.AddSeconds(-11);
             Assert.Contains("<Table Name=\"4\" State=\"NotAvailable\">", PrintServer.Send(TableState));
             table.ChangeState(State.Available);
+
+            // A command from the server itself carries a prefix before its XML.
+            Assert.Contains("<Table Name=\"4\"", PrintServer.Send("##Server##" + TableState));
         }
     }
 }

@@ -35,6 +35,10 @@ namespace Backend.Tests
             Assert.Equal(new[] { "Eleni", "Eleni" }, orders.Select(order => order.itsWaiter.Name));
             ROccupant occupant = table.GetOccupants(new DateTime(2026, 12, 10), new DateTime(2026, 12, 11)).GetAt(1);
             Assert.Equal(new DateTime(2026, 12, 10, 22, 0, 0), occupant.OccupantDateOut);
+
+            // A later import for the same occupant adds its orders to the stored occupant.
+            Assert.Equal("Register", Send("<Table TableNumber=\"31\"><TableOrders><Order OccupandDate=\"2026-12-10T20:00:00\" Waiter=\"Eleni\"><OrderItems><OrderItem Name=\"Salad\" Quantity=\"1\" Price=\"5.65\" Vat=\"13\" ProdOID=\"35\"/></OrderItems></Order></TableOrders></Table>"));
+            Assert.Equal("Salad", Items(OrdersOfTable(31).Last()).Single().Name);
         }
 
         [Fact]

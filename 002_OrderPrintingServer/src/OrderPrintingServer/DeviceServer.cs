@@ -112,7 +112,7 @@ namespace OrderPrintingServer
                         DateTime timeTo = theAssistance.DayStartsAt + TimeSpan.FromDays(1);
 
                         theOrdersCollection = pSet.StrSeek( string.Format("WHERE CodeNumber = '{2}'  AND (DateIn>=#{0}#) AND (DateIn<=#{1}#)",
-                            timeFrom.ToString("MM/dd/yyyy HH:mm"), timeTo.ToString("MM/dd/yyyy HH:mm"),orderCode)).Item(1) as RMaterialOrder;
+                            timeFrom.ToString("MM/dd/yyyy HH:mm", CultureInfo.InvariantCulture), timeTo.ToString("MM/dd/yyyy HH:mm", CultureInfo.InvariantCulture),orderCode)).Item(1) as RMaterialOrder;
                     }
 
                     bool newOrderCollection = false;
@@ -555,10 +555,12 @@ namespace OrderPrintingServer
                 // Get Quantity From the Proper element
                 XmlElement quantityElement = (XmlElement)orderItemElement.SelectSingleNode("Quantity");
                 string quantityValue = quantityElement.GetAttribute("Quantity");
-                // Starts at 1, but TryParse writes 0 whenever the text fails to parse, so a
-                // missing or bad Quantity gives an amount of 0, not 1.
-                double quantktyElementValue = 1;
-                double.TryParse(quantityValue, out quantktyElementValue);
+                // A missing or bad Quantity gives an amount of 1.
+                double quantktyElementValue;
+                if (!double.TryParse(quantityValue, out quantktyElementValue))
+                {
+                    quantktyElementValue = 1;
+                }
                 aRMaterialOrderItem.Amount = quantktyElementValue;
 
                 RProductionPlace productionPlace = aRMaterialOrderItem.GetProductionPlace();

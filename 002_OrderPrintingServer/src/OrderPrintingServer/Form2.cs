@@ -173,6 +173,11 @@ namespace OrderPrintingServer
         {
         }
       }
+      if (this.HostProxy != null)
+      {
+        this.HostProxy.Close();
+      }
+      this.DeviceMessageServerServiceBusProxy.Close();
     }
 
     private delegate string PrintOrderHandle(string orderDataXML);
@@ -289,6 +294,7 @@ namespace OrderPrintingServer
       }
       catch (Exception)
       {
+        throw;
       }
     }
 
@@ -305,12 +311,12 @@ namespace OrderPrintingServer
       }
       var _xml = XML;
       var _xmlDoc = new System.Xml.XmlDocument();
-      _xmlDoc.LoadXml(XML);
 
       if (_xml.IndexOf("##Server##") == 0)
       {
         _xml = _xml.Replace("##Server##", "");
       }
+      _xmlDoc.LoadXml(_xml);
       if (_xmlDoc.DocumentElement.Name == "Orders")
       {
         try
@@ -431,8 +437,9 @@ namespace OrderPrintingServer
           {
             string _productID = item.GetAttribute("ID");
             string _stringAmount = item.GetAttribute("Amount");
-            double _amaunt = 1;
-            double.TryParse(_stringAmount, out _amaunt);
+            double _amaunt;
+            if (!double.TryParse(_stringAmount, out _amaunt))
+              _amaunt = 1;
             string _seek = string.Format("WHERE IntOID ='{0}' ", SqlText(_productID));
             var _salesDepartment = _psSalesDepartmenSet.GetPsetItemCol().ToList<SalesDepartment>()[0];
             var _salesProducts = _salesDepartment.FindProduct(_seek).ToList<SaleProduct>();
@@ -634,8 +641,8 @@ namespace OrderPrintingServer
             if (_orderTime < _today || _orderTime > _tommorow)
                 return OrderPrintingService.RCommunicator.GetSendOrderXML(null, _PDAName);
 
-            OrderPrintingService.RCommunicator.GetSendOrderXML(_lastOrder, _PDAName);
-            var _retrunXML = GetSendOrderXML(_lastOrder, _PDAName);
+            var _retrunXML = OrderPrintingService.RCommunicator.GetSendOrderXML(_lastOrder, _PDAName);
+            GetSendOrderXML(_lastOrder, _PDAName);
             return _retrunXML;
           }
           if (_mType == MessageType.PartialBill)
@@ -706,7 +713,7 @@ namespace OrderPrintingServer
               }
               _activeTable.CloseCurrentOccupant();
               ResourceState _resState = _activeTable.theResourceState;
-              if (_resState.theCurrentState == State.NotAvailable)
+              if ((_resState != null) && (_resState.theCurrentState == State.NotAvailable))
               {
                 _activeTable.ChangeState(State.AvailableShort);
               }
@@ -716,7 +723,7 @@ namespace OrderPrintingServer
           if (_mType == MessageType.TransferTable)
           {
             var _returnMessage = new RMessage();
-            RTableMessage _realTableMesage = OrderPrintingService.RCommunicator.GetPDAMessages(XML).GetAt(1) as RTableMessage;
+            RTableMessage _realTableMesage = OrderPrintingService.RCommunicator.GetPDAMessages(_xml).GetAt(1) as RTableMessage;
             (_realTableMesage.theTable as ISharePersistObj).Refresh();
             ResourceState _tableState = _realTableMesage.theTable.theResourceState;
             if ((_tableState != null) && (_tableState.theCurrentState == State.Available))
@@ -728,9 +735,8 @@ namespace OrderPrintingServer
               return OrderPrintingService.RCommunicator.GetMessageAsXML(_returnMessage);
             }
             _tableState = _realTableMesage.TheTransferTable.theResourceState;
-            if (_tableState != null)
             {
-              if (_tableState.theCurrentState == State.NotAvailable)
+              if ((_tableState != null) && (_tableState.theCurrentState == State.NotAvailable))
               {
                 string _from = string.Format("{0}", _realTableMesage.TheTransferTable.resNumber);
                 var _errorDescription = string.Format("Δεν μπορεί να γίνει μεταφόρα στο τραπέζι {0} γιατί είναι κατειλημμένο", _from);

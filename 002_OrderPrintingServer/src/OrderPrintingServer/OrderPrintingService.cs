@@ -227,11 +227,11 @@ namespace OrderPrintingServer
             {
                 string sXml = XML;
                 var xmlDoc = new System.Xml.XmlDocument();
-                xmlDoc.LoadXml(XML);
                 if (sXml.IndexOf("##Server##") == 0)
                 {
                     sXml = sXml.Replace("##Server##", "");
                 }
+                xmlDoc.LoadXml(sXml);
                 if ((xmlDoc.DocumentElement.Name == "Orders"))
                 {
 
@@ -479,7 +479,7 @@ namespace OrderPrintingServer
                                     }
                                     theTable.CloseCurrentOccupant();
                                      var theTableState = theTable.theResourceState;
-                                    if (theTableState.theCurrentState == State.NotAvailable)
+                                    if ((theTableState != null) && (theTableState.theCurrentState == State.NotAvailable))
                                     {
                                         theTable.ChangeState(State.AvailableShort);
                                     }
@@ -493,7 +493,7 @@ namespace OrderPrintingServer
                         if (theMessageType == MessageType.TransferTable)
                         {
                             RMessage theMsg = new RMessage();
-                            var theTableMsg = RCommunicator.GetPDAMessages(XML).GetAt(1) as
+                            var theTableMsg = RCommunicator.GetPDAMessages(sXml).GetAt(1) as
                                                                                            RTableMessage;
                             ((ISharePersistObj)theTableMsg.theTable).Refresh();
                             ResourceState theResourceState = theTableMsg.theTable.theResourceState;
@@ -508,9 +508,8 @@ namespace OrderPrintingServer
                             }
 
                             theResourceState = theTableMsg.TheTransferTable.theResourceState;
-                            if (theResourceState != null)
                             {
-                                if (theResourceState.theCurrentState == State.NotAvailable)
+                                if ((theResourceState != null) && (theResourceState.theCurrentState == State.NotAvailable))
                                 {
                                     string sTableNumber = string.Format("{0}", theTableMsg.TheTransferTable.resNumber);
                                     string sDescrip = string.Format("Δεν μπορεί να γίνει μεταφόρα στο τραπέζι {0} γιατί είναι κατειλημμένο", sTableNumber);

@@ -22,8 +22,7 @@ namespace OrderPrintingServer
             }
             catch (Exception)
             {
-                
-                
+                throw;
             }
            // Serves to start RCommunicator
             OrderPrintingService.RCommunicator = OrderPrintingService.RCommunicator;

@@ -66,8 +66,7 @@ namespace OrderPrintingServer
             Hashtable OccDates = new Hashtable();
             foreach (Order order in Orders)
             {
-                // OccDates collects only occupants created here. An occupant that is found already
-                // stored is not added, so the second loop skips orders that belong to it.
+                // OccDates collects the occupant of each date, found already stored or created here.
                 if (!OccDates.Contains(order.OccupandDate))
                 {
                     lastOccupant = null;
@@ -85,9 +84,9 @@ namespace OrderPrintingServer
                         lastOccupant.OccupantDateIn = order.OccupandDate;
                         lastOccupant.OccupantDateOut = order.OccupandEndDate;
                         lastOccupant.Update();
-                        OccDates.Add(order.OccupandDate, lastOccupant);
                         RTable.AddOccupant(lastOccupant);
                     }
+                    OccDates.Add(order.OccupandDate, lastOccupant);
                 }
             }
             foreach (Order order in Orders)
