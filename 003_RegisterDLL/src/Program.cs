@@ -44,13 +44,12 @@ namespace RegisterDLL
                 // instance name.
                 int i = remoteServer.LastIndexOf("\\");
                 remoteServer = remoteServer.Substring(i + 1);
-                // For "HOST\SQLEXP" this leaves remoteServer "SQLEXP" and remotePath "HOST"; with
-                // no backslash remotePath is "".
-                remotePath = remoteDB.Substring(0, i + 1);
+                // For "HOST\SQLEXP" this leaves remoteServer "SQLEXP" and remotePath "HOST"; a value
+                // with no instance name is the host itself.
+                remotePath = i < 0 ? remoteDB : remoteDB.Substring(0, i);
                 remotePath = remotePath.Replace("\\", "");
-                // The host is what gets checked for locality; a value with no instance name is the
-                // host itself.
-                if (IsLocalServer(i < 0 ? remoteDB : remotePath))
+                // The host is what gets checked for locality.
+                if (IsLocalServer(remotePath))
                 {
                     string fciu = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86) + "\\zaldavex\\commerce\\invoice\\invoiceui.dll";
                     string osr = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86) + "\\zaldavex\\commerce\\OrderServer\\orderserver.dll";
@@ -240,7 +239,7 @@ namespace RegisterDLL
                 var withPasswordStr = GetRegistryValue(Microsoft.Win32.Registry.CurrentUser, @"Software\ZaldavexSoftware\Commerce\database", "WithPassword");
                 // Server is the part before the first backslash, so "HOST\SQLEXP" gives "HOST"; with
                 // no backslash it is the whole value.
-                Server = DBInstance.IndexOf(@"\") < 0 ? DBInstance : DBInstance.Substring(0, DBInstance.IndexOf(@"\"));
+                Server = DBInstance.Split('\\')[0];
 
                 int valueBit = 0;
                 // Anything other than "1", including "" or "0", leaves WithPassword unchanged. It
