@@ -642,7 +642,6 @@ namespace OrderPrintingServer
                 return OrderPrintingService.RCommunicator.GetSendOrderXML(null, _PDAName);
 
             var _retrunXML = OrderPrintingService.RCommunicator.GetSendOrderXML(_lastOrder, _PDAName);
-            GetSendOrderXML(_lastOrder, _PDAName);
             return _retrunXML;
           }
           if (_mType == MessageType.PartialBill)
